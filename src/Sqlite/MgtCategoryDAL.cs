@@ -1,6 +1,7 @@
 namespace JSON.GTA.Magento.DAL.Sqlite
 {
     using JSON.GTA.BasicLibrary;
+    using JSON.GTA.DAL;
     using JSON.GTA.Entity;
     using JSON.GTA.Magento.Entity;
     using System;

@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.Linq;
 using System.Text;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.DAL;
 using JSON.GTA.Entity;
 using JSON.GTA.Magento.Entity;

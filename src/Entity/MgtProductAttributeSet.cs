@@ -1,0 +1,6 @@
+namespace JSON.GTA.Magento.Entity
+{
+    public class MgtProductAttributeSet
+    {
+    }
+}
