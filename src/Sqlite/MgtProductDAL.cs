@@ -779,7 +779,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         /// </summary>
         public MgtSimpleProduct UpdateOnlineIdBySku(string sku, int productId)
         {
-            if (string.IsNullOrWhiteSpace("sku"))
+            if (string.IsNullOrWhiteSpace(sku))
                 throw new ArgumentNullException("sku");
             if (productId<=0)
                 throw new ArgumentNullException("productId");
@@ -789,7 +789,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
                 try
                 {
                     // Every row sharing the Sku is updated, not just one.
-                    SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, "update MgtProduct set ProductId=@ProductId,LocalStatus=@LocalStatus where Sku=@Sku", new SQLiteParameter("@SKU", sku), new SQLiteParameter("@ProductID", productId), new SQLiteParameter("@LocalStatus", (byte)MgtProductLocalStatus.Normal));
+                    SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, "update MgtProduct set ProductId=@ProductId,LocalStatus=@LocalStatus where Sku=@Sku", new SQLiteParameter("@Sku", sku), new SQLiteParameter("@ProductId", productId), new SQLiteParameter("@LocalStatus", (byte)MgtProductLocalStatus.Normal));
                     // The read-back goes by ProductId, so when several rows now share it,
                     // FirstOrDefault picks one of them.
                     using (DataSet dataSet = SqliteHelper.ExecuteDataSet(connection, CommandType.Text, string.Format("select SeqId,ProductId,Sku,Name,Image,Weight,Status,Visibility,Price,Quantity,Stock,CategoryIds,LocalStatus,ErrorMessage from MgtProduct where ProductId = {0}", productId)))
