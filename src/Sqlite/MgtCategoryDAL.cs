@@ -199,8 +199,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
             }
         }
         /// <summary>
-        /// Parent is not set here, so loaded nodes have a null Parent until something else links
-        /// them.
+        /// Parent is not set here; GetChildren links it when it sets the parent node's Children.
         /// </summary>
         private MgtCategory GetInfo(DataRow dr)
         {
