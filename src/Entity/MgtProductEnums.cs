@@ -38,12 +38,13 @@ namespace JSON.GTA.Magento.Entity
     }
 
     /// <summary>
-    /// How the local copy of a product stands against the shop.
+    /// How the local copy of a product stands against the shop. Normal is not 0: a constant 0
+    /// passed as a SQLiteParameter's value would bind as a DbType instead.
     /// </summary>
     public enum MgtProductLocalStatus
     {
-        Normal,
         New,
+        Normal,
         Modified,
         Error
     }
