@@ -697,6 +697,10 @@ namespace JSON.GTA.Magento.DAL.Sqlite
                         SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductAttributeMedia where ProductSeqId in ({0})", selIds));
                         //MgtProductTierPrice
                         SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductTierPrice where ProductSeqId in ({0})", selIds));
+                        //MgtProductGroupPrice
+                        foreach (var product in products)
+                            SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, "delete from MgtProductGroupPrice where ProductSeqId=@ProductSeqId",
+                                                         new SQLiteParameter("@ProductSeqId", DbType.Int32) { Value = product.Id });
                         // MgtProductOptionField
                         SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductOptionField where OptionSeqId In (select SeqId from MgtProductOption where ProductSeqId in ({0}))", selIds));
                         //MgtProductOption
