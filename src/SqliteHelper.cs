@@ -1,5 +1,6 @@
 namespace JSON.GTA.DAL
 {
+    using System;
     using System.Data;
     using System.Data.SQLite;
 
@@ -12,11 +13,7 @@ namespace JSON.GTA.DAL
     {
         public static int ExecuteNonQuery(string connectionString, CommandType commandType, string commandText, params SQLiteParameter[] parameters)
         {
-            using (var connection = new SQLiteConnection(connectionString))
-            {
-                connection.Open();
-                return ExecuteNonQuery(connection, commandType, commandText, parameters);
-            }
+            return WithConnection(connectionString, connection => ExecuteNonQuery(connection, commandType, commandText, parameters));
         }
 
         public static int ExecuteNonQuery(SQLiteConnection connection, CommandType commandType, string commandText, params SQLiteParameter[] parameters)
@@ -33,11 +30,7 @@ namespace JSON.GTA.DAL
 
         public static object ExecuteScalar(string connectionString, CommandType commandType, string commandText, params SQLiteParameter[] parameters)
         {
-            using (var connection = new SQLiteConnection(connectionString))
-            {
-                connection.Open();
-                return ExecuteScalar(connection, commandType, commandText, parameters);
-            }
+            return WithConnection(connectionString, connection => ExecuteScalar(connection, commandType, commandText, parameters));
         }
 
         public static object ExecuteScalar(SQLiteConnection connection, CommandType commandType, string commandText, params SQLiteParameter[] parameters)
@@ -48,29 +41,17 @@ namespace JSON.GTA.DAL
 
         public static DataTable ExecuteDataTable(string connectionString, CommandType commandType, string commandText, params SQLiteParameter[] parameters)
         {
-            using (var connection = new SQLiteConnection(connectionString))
-            {
-                connection.Open();
-                return ExecuteDataTable(connection, commandType, commandText, parameters);
-            }
+            return WithConnection(connectionString, connection => ExecuteDataTable(connection, commandType, commandText, parameters));
         }
 
         public static DataTable ExecuteDataTable(SQLiteConnection connection, CommandType commandType, string commandText, params SQLiteParameter[] parameters)
         {
-            var dataTable = new DataTable();
-            using (var command = CreateCommand(connection, null, commandType, commandText, parameters))
-            using (var adapter = new SQLiteDataAdapter(command))
-                adapter.Fill(dataTable);
-            return dataTable;
+            return ExecuteDataSet(connection, commandType, commandText, parameters).Tables[0];
         }
 
         public static DataSet ExecuteDataSet(string connectionString, CommandType commandType, string commandText, params SQLiteParameter[] parameters)
         {
-            using (var connection = new SQLiteConnection(connectionString))
-            {
-                connection.Open();
-                return ExecuteDataSet(connection, commandType, commandText, parameters);
-            }
+            return WithConnection(connectionString, connection => ExecuteDataSet(connection, commandType, commandText, parameters));
         }
 
         /// <summary>
@@ -83,6 +64,15 @@ namespace JSON.GTA.DAL
             using (var adapter = new SQLiteDataAdapter(command))
                 adapter.Fill(dataSet);
             return dataSet;
+        }
+
+        private static T WithConnection<T>(string connectionString, Func<SQLiteConnection, T> call)
+        {
+            using (var connection = new SQLiteConnection(connectionString))
+            {
+                connection.Open();
+                return call(connection);
+            }
         }
 
         private static SQLiteCommand CreateCommand(SQLiteConnection connection, SQLiteTransaction transaction, CommandType commandType, string commandText, SQLiteParameter[] parameters)
