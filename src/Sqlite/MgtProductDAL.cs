@@ -37,7 +37,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
                 {
                     try
                     {
-                        int productSelId;
+                        int productSeqId;
                         // An Id above zero means the product already has a row and is updated by
                         // SeqId. Zero or a negative value means a new row is inserted.
                         if (value.Id > 0)
@@ -55,7 +55,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
                             // If no row has this SeqId, the update changes nothing and no error is
                             // raised. The child savers below then run against that SeqId anyway.
                             SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, strSql.ToString(), CreateParameter(value));
-                            productSelId = value.Id;
+                            productSeqId = value.Id;
                         }
                         else
                         {
@@ -71,19 +71,19 @@ namespace JSON.GTA.Magento.DAL.Sqlite
                             // last_insert_rowid() is read on the same connection right after the
                             // insert, so it returns the SeqId of the row just added.
                             strSql.Append("select last_insert_rowid() from MgtProduct");
-                            productSelId = Convert.ToInt32(SqliteHelper.ExecuteScalar(connection, CommandType.Text, strSql.ToString(), CreateParameter(value)));
+                            productSeqId = Convert.ToInt32(SqliteHelper.ExecuteScalar(connection, CommandType.Text, strSql.ToString(), CreateParameter(value)));
                             // The new SeqId is written back into the entity. A later Save of the
                             // same object then takes the update branch instead of inserting a
                             // duplicate.
-                            value.Id = productSelId;
+                            value.Id = productSeqId;
                         }
                         // Every child saver receives the product SeqId and uses the same open
                         // connection, so its writes fall inside the transaction above.
-                        SaveTierPrice(value.TierPrice, connection, productSelId);
-                        SaveGroupPrice(value.GroupPrice, connection, productSelId);
-                        SaveImages(value.Images, connection, productSelId);
-                        SaveOption(value.Options, connection, productSelId);
-                        SaveSource(value.Sources, connection, productSelId);
+                        SaveTierPrice(value.TierPrice, connection, productSeqId);
+                        SaveGroupPrice(value.GroupPrice, connection, productSeqId);
+                        SaveImages(value.Images, connection, productSeqId);
+                        SaveOption(value.Options, connection, productSeqId);
+                        SaveSource(value.Sources, connection, productSeqId);
                         transaction.Commit();
                     }
                     catch (Exception)
@@ -106,7 +106,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         /// <summary>
         /// Replaces the stored source links of one product with the given array.
         /// </summary>
-        private void SaveSource(MgtProductSource[] sources, SQLiteConnection connection, int selId)
+        private void SaveSource(MgtProductSource[] sources, SQLiteConnection connection, int seqId)
         {
             // A null or empty array leaves the stored rows as they are. Only a non-empty array
             // replaces them.
@@ -114,7 +114,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
                 return;
             // The old rows are deleted first, so the result is exactly the given list rather than
             // a merge with earlier rows.
-            RemoveSaveSource(selId, connection);
+            RemoveSaveSource(seqId, connection);
             var builder = new StringBuilder();
             builder.Append("insert into MgtProductSource( ");
             builder.Append("ProductSeqId,Title,Uri,Remark");
@@ -126,7 +126,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
             {
                 var paramer = new []
                                  {
-                                     new SQLiteParameter("@ProductSeqId", DbType.Int32) {Value = selId},
+                                     new SQLiteParameter("@ProductSeqId", DbType.Int32) {Value = seqId},
                                      new SQLiteParameter("@Title", DbType.String, 500) {Value = tmp.Title},
                                      new SQLiteParameter("@Uri", DbType.String, 1000) {Value = tmp.Uri},
                                      new SQLiteParameter("@Remark", DbType.String, 2000) {Value = tmp.Remark}
@@ -183,12 +183,12 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         /// Replaces the tier prices of one product. Null or empty input leaves the stored tiers
         /// untouched.
         /// </summary>
-        private void SaveTierPrice(MgtProductTierPrice[] price, SQLiteConnection conn, int selId)
+        private void SaveTierPrice(MgtProductTierPrice[] price, SQLiteConnection conn, int seqId)
         {
             if (price == null || price.Length == 0)
                 return;
-            // selId is an int, so the concatenation always yields a plain numeric literal.
-            string sql = "delete from MgtProductTierPrice where ProductSeqId=" + selId;
+            // seqId is an int, so the concatenation always yields a plain numeric literal.
+            string sql = "delete from MgtProductTierPrice where ProductSeqId=" + seqId;
             SqliteHelper.ExecuteNonQuery(conn, CommandType.Text, sql);
             var builder = new StringBuilder();
             builder.Append("insert into MgtProductTierPrice( ");
@@ -200,7 +200,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
             {
                 SQLiteParameter[] paramer =
                                   {
-                                      new SQLiteParameter("@ProductSeqId", DbType.Int32){Value=selId},
+                                      new SQLiteParameter("@ProductSeqId", DbType.Int32){Value=seqId},
                                       new SQLiteParameter("@Quantity", DbType.Int32){Value=t.Quantity},
                                       new SQLiteParameter("@Price",DbType.Double){Value=t.Price},
                                       new SQLiteParameter("@CustomerGroup",DbType.Byte){Value=(byte)t.CustomerGroup}
@@ -212,11 +212,11 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         /// Replaces the group prices of one product in the same delete-then-insert way as tier
         /// prices.
         /// </summary>
-        private void SaveGroupPrice(MgtProductGroupPrice[] price, SQLiteConnection conn, int selId)
+        private void SaveGroupPrice(MgtProductGroupPrice[] price, SQLiteConnection conn, int seqId)
         {
             if (price == null || price.Length == 0)
                 return;
-            string sql = "delete from MgtProductGroupPrice where ProductSeqId=" + selId;
+            string sql = "delete from MgtProductGroupPrice where ProductSeqId=" + seqId;
             SqliteHelper.ExecuteNonQuery(conn, CommandType.Text, sql);
             var builder = new StringBuilder();
             builder.Append("insert into MgtProductGroupPrice( ");
@@ -227,7 +227,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
             {
                 SQLiteParameter[] paramer =
                                   {
-                                      new SQLiteParameter("@ProductSeqId", DbType.Int32) {Value = selId},                                   
+                                      new SQLiteParameter("@ProductSeqId", DbType.Int32) {Value = seqId},                                   
                                       new SQLiteParameter("@Price",DbType.Double){Value=t.Price},
                                       new SQLiteParameter("@CustomerGroup",DbType.Byte){Value=(byte)t.CustomerGroup}
                                   };
@@ -238,11 +238,11 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         /// <summary>
         /// Replaces the image rows of one product. Null or empty input keeps the stored images.
         /// </summary>
-        private void SaveImages(MgtProductAttributeMedia[] media, SQLiteConnection conn, int selId)
+        private void SaveImages(MgtProductAttributeMedia[] media, SQLiteConnection conn, int seqId)
         {
             if (media == null || media.Length == 0)
                 return;
-            string sql = "delete from MgtProductAttributeMedia where ProductSeqId=" + selId;
+            string sql = "delete from MgtProductAttributeMedia where ProductSeqId=" + seqId;
             SqliteHelper.ExecuteNonQuery(conn, CommandType.Text, sql);
             var builder = new StringBuilder();
             builder.Append("insert into MgtProductAttributeMedia( ");
@@ -253,7 +253,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
             {
                 SQLiteParameter[] paramer =
                                   {
-                                      new SQLiteParameter("@ProductSeqId", DbType.Int32){Value=selId},
+                                      new SQLiteParameter("@ProductSeqId", DbType.Int32){Value=seqId},
                                       new SQLiteParameter("@File", DbType.String,255){Value=t.File},
                                       new SQLiteParameter("@Uri", DbType.String, 500){Value=t.Uri},
                                       new SQLiteParameter("@Title", DbType.String, 255){Value=t.Title},
@@ -267,13 +267,13 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         /// <summary>
         /// Replaces the custom options of one product together with their option fields.
         /// </summary>
-        private void SaveOption(MgtProductOption[] option, SQLiteConnection conn, int selId)
+        private void SaveOption(MgtProductOption[] option, SQLiteConnection conn, int seqId)
         {
             if (option == null || option.Length == 0)
                 return;
             // Existing options and their fields are removed before the new ones are inserted, so
             // no orphaned fields stay linked to deleted options.
-            RemoveMgtProductOption(selId, conn);
+            RemoveMgtProductOption(seqId, conn);
             var builder = new StringBuilder();
             builder.Append("insert into MgtProductOption( ");
             builder.Append("ProductSeqId,OptionId,Title,Type,IsRequire");
@@ -286,7 +286,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
             {
                 SQLiteParameter[] paramer =
                                   {
-                                      new SQLiteParameter("@ProductSeqId", DbType.Int32){Value=selId},
+                                      new SQLiteParameter("@ProductSeqId", DbType.Int32){Value=seqId},
                                       new SQLiteParameter("@OptionId", DbType.Int32){Value=t.OptionId},
                                       new SQLiteParameter("@Title", DbType.String, 255){Value=t.Title},
                                       new SQLiteParameter("@Type", DbType.Byte){Value=t.Type},
@@ -297,24 +297,24 @@ namespace JSON.GTA.Magento.DAL.Sqlite
                 // not written.
                 if (result == null)
                     return;
-                int optionSelId = Convert.ToInt32(result);
+                int optionSeqId = Convert.ToInt32(result);
                 // The new SeqId is stored on the option object so the caller sees the key it was
                 // saved under.
-                t.Id = optionSelId;
-                SaveOptionField(t.Fields, conn, optionSelId);
+                t.Id = optionSeqId;
+                SaveOptionField(t.Fields, conn, optionSeqId);
             }
         }
         /// <summary>
         /// Replaces the fields of one option, keyed by the option's own SeqId rather than by the
         /// product.
         /// </summary>
-        private void SaveOptionField(MgtProductOptionField[] field, SQLiteConnection conn, int optionSelId)
+        private void SaveOptionField(MgtProductOptionField[] field, SQLiteConnection conn, int optionSeqId)
         {
             if (field == null || field.Length == 0)
                 return;
             // For an option inserted moments earlier this delete normally matches nothing. It
             // still keeps the method correct when it is called for an existing option.
-            string sql = "delete from MgtProductOptionField where OptionSeqId=" + optionSelId;
+            string sql = "delete from MgtProductOptionField where OptionSeqId=" + optionSeqId;
             SqliteHelper.ExecuteNonQuery(conn, CommandType.Text, sql);
             var builder = new StringBuilder();
             builder.Append("insert into MgtProductOptionField (");
@@ -329,7 +329,7 @@ namespace JSON.GTA.Magento.DAL.Sqlite
             {
                 SQLiteParameter[] paramer =
                                   {
-                                      new SQLiteParameter("@OptionSeqId", DbType.Int32){Value=optionSelId},
+                                      new SQLiteParameter("@OptionSeqId", DbType.Int32){Value=optionSeqId},
                                       new SQLiteParameter("@Title", DbType.String, 255){Value=t.Title},
                                       new SQLiteParameter("@Price", DbType.Double){Value=t.Price},
                                       new SQLiteParameter("@PriceType", DbType.Byte){Value=t.PriceType},
@@ -556,11 +556,11 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         /// <summary>
         /// Reads the group prices of one product in the same way as tier prices.
         /// </summary>
-        private MgtProductGroupPrice[] GetGroupPrice(int productSelId, SQLiteConnection connection)
+        private MgtProductGroupPrice[] GetGroupPrice(int productSeqId, SQLiteConnection connection)
         {
             string sql = "select * from MgtProductGroupPrice where ProductSeqId=";
             var result = new List<MgtProductGroupPrice>();
-            using (DataTable dataTable = SqliteHelper.ExecuteDataTable(connection, CommandType.Text, sql + productSelId))
+            using (DataTable dataTable = SqliteHelper.ExecuteDataTable(connection, CommandType.Text, sql + productSeqId))
             {
                 foreach (DataRow dr in dataTable.Rows)
                 {
@@ -576,11 +576,11 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         /// Reads the images of one product. IsRemove is not read back, so loaded images keep the
         /// entity's default for it.
         /// </summary>
-        private MgtProductAttributeMedia[] GetImages(int productSelId, SQLiteConnection connection)
+        private MgtProductAttributeMedia[] GetImages(int productSeqId, SQLiteConnection connection)
         {
             string sql = "select * from MgtProductAttributeMedia where ProductSeqId=";
             var result = new List<MgtProductAttributeMedia>();
-            using (DataTable dataTable = SqliteHelper.ExecuteDataTable(connection, CommandType.Text, sql + productSelId))
+            using (DataTable dataTable = SqliteHelper.ExecuteDataTable(connection, CommandType.Text, sql + productSeqId))
             {
                 foreach (DataRow dr in dataTable.Rows)
                 {
@@ -600,11 +600,11 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         /// Reads the options of one product. Each option's SeqId is kept in Id because GetField
         /// needs it to find the option's fields.
         /// </summary>
-        private MgtProductOption[] GetOption(int productSelId, SQLiteConnection connection)
+        private MgtProductOption[] GetOption(int productSeqId, SQLiteConnection connection)
         {
             string sql = "select * from MgtProductOption where ProductSeqId=";
             var result = new List<MgtProductOption>();
-            using (DataTable dataTable = SqliteHelper.ExecuteDataTable(connection, CommandType.Text, sql + productSelId))
+            using (DataTable dataTable = SqliteHelper.ExecuteDataTable(connection, CommandType.Text, sql + productSeqId))
             {
                 foreach (DataRow dr in dataTable.Rows)
                 {
@@ -692,23 +692,23 @@ namespace JSON.GTA.Magento.DAL.Sqlite
                     try
                     {
                         // The same comma-joined id list is used by every delete below.
-                        string selIds = string.Join(",", products.Select(tmp => tmp.Id));
+                        string seqIds = string.Join(",", products.Select(tmp => tmp.Id));
                         //MgtProductAttributeMedia
-                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductAttributeMedia where ProductSeqId in ({0})", selIds));
+                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductAttributeMedia where ProductSeqId in ({0})", seqIds));
                         //MgtProductTierPrice
-                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductTierPrice where ProductSeqId in ({0})", selIds));
+                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductTierPrice where ProductSeqId in ({0})", seqIds));
                         //MgtProductGroupPrice
                         foreach (var product in products)
                             SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, "delete from MgtProductGroupPrice where ProductSeqId=@ProductSeqId",
                                                          new SQLiteParameter("@ProductSeqId", DbType.Int32) { Value = product.Id });
                         // MgtProductOptionField
-                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductOptionField where OptionSeqId In (select SeqId from MgtProductOption where ProductSeqId in ({0}))", selIds));
+                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductOptionField where OptionSeqId In (select SeqId from MgtProductOption where ProductSeqId in ({0}))", seqIds));
                         //MgtProductOption
-                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductOption where ProductSeqId in ({0})", selIds));
+                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductOption where ProductSeqId in ({0})", seqIds));
                         //MgtProductSource
-                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductSource where ProductSeqId in ({0})", selIds));
+                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text, string.Format("delete from MgtProductSource where ProductSeqId in ({0})", seqIds));
                         //MgtProduct
-                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text,string.Format("delete from MgtProduct where SeqId in ({0})",selIds));
+                        SqliteHelper.ExecuteNonQuery(connection, CommandType.Text,string.Format("delete from MgtProduct where SeqId in ({0})",seqIds));
                         transaction.Commit();
                     }
                     catch
