@@ -108,24 +108,20 @@ namespace JSON.GTA.Magento.DAL.Sqlite
         {
             StringBuilder sb = new StringBuilder();
             //Non-existent child category
-            using (var cmd = connection.CreateCommand())
+            // When Children is null or empty, the Not In clause is left out, so every stored
+            // child of this category and its whole subtree is deleted.
+            sb.Append("select CategoryId from MgtCategory Where ParentId=");
+            sb.Append(value.CategoryId);
+            if (value.Children != null && value.Children.Length > 0)
+                sb.AppendFormat(" And CategoryId Not In ({0})",
+                    string.Join(",", value.Children.Select(i => i.CategoryId)));
+            using (DataTable dataTable = SqliteHelper.ExecuteDataTable(connection, CommandType.Text, sb.ToString()))
             {
-                cmd.CommandType = CommandType.Text;
-                // When Children is null or empty, the Not In clause is left out, so every stored
-                // child of this category and its whole subtree is deleted.
-                sb.Append("select CategoryId from MgtCategory Where ParentId=");
-                sb.Append(value.CategoryId);
-                if (value.Children != null && value.Children.Length > 0)
-                    sb.AppendFormat(" And CategoryId Not In ({0})",
-                        string.Join(",", value.Children.Select(i => i.CategoryId)));
-                using (DataTable dataTable = SqliteHelper.ExecuteDataTable(connection, CommandType.Text, sb.ToString()))
+                foreach (DataRow dr in dataTable.Rows)
                 {
-                    foreach (DataRow dr in dataTable.Rows)
-                    {
-                        // Deleting through RemoveItem rather than a single delete also removes the
-                        // grandchildren, so no rows are left whose parent is gone.
-                        RemoveItem(int.Parse(dr["CategoryId"].ToString()), connection);
-                    }
+                    // Deleting through RemoveItem rather than a single delete also removes the
+                    // grandchildren, so no rows are left whose parent is gone.
+                    RemoveItem(int.Parse(dr["CategoryId"].ToString()), connection);
                 }
             }
             sb.Clear();
